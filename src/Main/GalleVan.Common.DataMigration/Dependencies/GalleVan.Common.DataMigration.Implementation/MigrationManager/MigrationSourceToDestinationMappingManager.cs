@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using GalleVan.Common.DataMigration.Contracts.Common;
+
+namespace GalleVan.Common.DataMigration.Implementation.MigrationManager
+{
+    public class MigrationSourceToDestinationMappingManager
+    {
+        private static Dictionary<SourceToDestinationMapping, bool> sourceToTargetMap = new System.Collections.Generic.Dictionary<SourceToDestinationMapping, bool>
+        {
+            { new SourceToDestinationMapping(MigrationSourceType.SampleBatch, MigrationDestinationType.RunBatch), true },
+            { new SourceToDestinationMapping(MigrationSourceType.RunBatch, MigrationDestinationType.SampleBatch), true },
+            { new SourceToDestinationMapping(MigrationSourceType.RunBatch, MigrationDestinationType.RunBatch), false },
+            { new SourceToDestinationMapping(MigrationSourceType.SampleBatch, MigrationDestinationType.SampleBatch), false },
+        };
+
+        public static bool CanMigrate(MigrationSourceType source, MigrationDestinationType destination)
+        {
+            var sourceToDestinationMapping = new SourceToDestinationMapping(source, destination);
+
+            return sourceToTargetMap.ContainsKey(sourceToDestinationMapping) && sourceToTargetMap[sourceToDestinationMapping];
+        }
+    }
+
+    internal struct SourceToDestinationMapping : IEquatable<SourceToDestinationMapping>
+    {
+        internal SourceToDestinationMapping(MigrationSourceType source, MigrationDestinationType destination) : this()
+        {
+            Source = source;
+            Destination = destination;
+        }
+
+        internal MigrationSourceType Source { get; private set; }
+
+        internal MigrationDestinationType Destination { get; private set; }
+
+        public bool Equals(SourceToDestinationMapping other)
+        {
+            return (other.Source == Source && other.Destination == Destination);
+        }
+    }
+}
