@@ -1,0 +1,16 @@
+namespace GalleVan.Common.DataMigration.Contracts.Common
+{
+    /// <summary>
+    /// Kind of a migration destination.
+    /// </summary>
+    public enum MigrationDestinationType
+    {
+        FileSystem,
+        PostgreSQL,
+
+        FileSink = FileSystem,
+        SampleBatch = FileSystem,
+        PostgreSql = PostgreSQL,
+        RunBatch = PostgreSQL
+    }
+}
