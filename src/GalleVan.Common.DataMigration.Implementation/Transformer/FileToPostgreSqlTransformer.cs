@@ -9,6 +9,7 @@ using GalleVan.Common.DataMigration.Implementation.Common;
 using GalleVan.Common.Domain.Acquisition.Batches;
 using GalleVan.Common.Domain.Acquisition.DeviceData;
 using GalleVan.Common.Domain.Acquisition.Samples;
+using GalleVan.Common.Domain.Contracts.Acquisition.Batch;
 using GalleVan.Common.Domain.Contracts.Acquisition.DeviceData;
 using GalleVan.Common.Domain.Contracts.Acquisition.LcMethod;
 using GalleVan.Common.Domain.Contracts.Acquisition.MsMethod;
