@@ -198,7 +198,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Transformer
             sampleHeaderContent.UpdateProjectName(destinationProject);
             sampleHeaderContent.UpdateSampleName(originSampleName);
 
-            var result = new MigrationDataDictionary(isRunBatchSample ? MigrationType.SampleWithRunBatch : MigrationType.Sample)
+            var result = new MigrationDataDictionary(isRunBatchSample ? MigrationType.Sample : MigrationType.TuneBatchSample)
             {
                 [ParameterNames.Project]          = destinationProject,
                 [ParameterNames.RunBatchName]     = originRunBatchName,

@@ -82,6 +82,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.FileL
                 case MigrationType.RUN_BATCH:
                     this.LoadRunBatch(destinationData, migrationResult);
                     return;
+                case MigrationType.SampleWithRunBatch:
                 case MigrationType.VALIDATION_RESULT:
                     this.LoadTuneBatch(destinationData, migrationResult);
                     return;
@@ -731,7 +732,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.FileL
         {
             string irdFileName = sampleName;
             string irdFileExtension = isEncrypted ? ".ird" : ".ird.csv";
-            return $"{destinationFolder}\\{irdFileName}_{deviceDataInfo.FileIndex}{irdFileExtension}";
+            return Path.Combine(destinationFolder, $"{irdFileName}_{deviceDataInfo.FileIndex}{irdFileExtension}");
         }
 
         protected override void Dispose(bool disposing)

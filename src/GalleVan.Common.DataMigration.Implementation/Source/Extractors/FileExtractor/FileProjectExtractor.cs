@@ -1462,7 +1462,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Source.Extractors.FileExt
 
         private string GetDeviceDataFilePath(IDeviceDataInformation deviceDataInfo, string sampleDataDir, string sampleName)
         {
-            return string.Format("{0}\\{1}_{2}{3}", sampleDataDir, sampleName, deviceDataInfo.FileIndex, ".ird");
+            return Path.Combine(sampleDataDir, string.Format("{0}_{1}{2}", sampleName, deviceDataInfo.FileIndex, ".ird"));
         }
         #endregion
 

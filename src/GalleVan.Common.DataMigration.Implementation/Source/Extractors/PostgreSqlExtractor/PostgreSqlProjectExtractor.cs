@@ -701,7 +701,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Source.Extractors.Postgre
                 return migrationData;
             }
 
-            var deviceDataInformations = (migrationData["SampleHeaderContent"] as ISampleDataHeaderContent)?.DeviceDataInformations.DeviceDataInformation;
+            var deviceDataInformations = (migrationData["SampleHeaderContent"] as ISampleDataHeader)?.Content?.DeviceDataInformations.DeviceDataInformation;
             if (deviceDataInformations == null)
             {
                 _migratedSampleItems.Add(migratedSampleUniqueName);
@@ -775,7 +775,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Source.Extractors.Postgre
                 return migrationData;
             }
 
-            var deviceDataInformations = (migrationData["SampleHeaderContent"] as ISampleDataHeaderContent)?.DeviceDataInformations.DeviceDataInformation;
+            var deviceDataInformations = (migrationData["SampleHeaderContent"] as ISampleDataHeader)?.Content?.DeviceDataInformations.DeviceDataInformation;
             if (deviceDataInformations == null)
             {
                 _migratedSampleItems.Add(uniqueSampleName);
