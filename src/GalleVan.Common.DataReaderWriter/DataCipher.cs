@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -41,11 +40,6 @@ namespace GalleVan.Common.DataReaderWriter
         /// </summary>
         internal static byte[] Decrypt(byte[] data)
         {
-            if (!IsEncrypted(data))
-            {
-                throw new InvalidOperationException("The data is not in the encrypted form.");
-            }
-
             using (var aes = Aes.Create())
             {
                 aes.Key = Key;

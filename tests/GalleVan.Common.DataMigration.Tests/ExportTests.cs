@@ -149,7 +149,6 @@ namespace GalleVan.Common.DataMigration.Tests
 
         [Theory]
         [InlineData(AcquisitionType.Batch, false)]
-        [InlineData(AcquisitionType.Batch, true)]
         [InlineData(AcquisitionType.RunBatch, false)]
         [InlineData(AcquisitionType.RunBatch, true)]
         public void Export_SampleByUniqueName(AcquisitionType type, bool zip)

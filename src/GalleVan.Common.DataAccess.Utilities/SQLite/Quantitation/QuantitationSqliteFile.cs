@@ -40,16 +40,11 @@ namespace GalleVan.Common.DataAccess.Utilities.SQLite.Quantitation
         /// <param name="table">The table name.</param>
         public static string Read(string path, string table)
         {
-            if (!File.Exists(path))
-            {
-                throw new FileNotFoundException(path);
-            }
-
             using (var connection = Open(path, SqliteOpenMode.ReadOnly))
             using (var command = connection.CreateCommand())
             {
                 command.CommandText = $"SELECT Content FROM {table} LIMIT 1;";
-                return (string)command.ExecuteScalar() ?? throw new InvalidDataException(path);
+                return (string)command.ExecuteScalar();
             }
         }
 

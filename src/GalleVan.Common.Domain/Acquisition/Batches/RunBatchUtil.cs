@@ -20,17 +20,12 @@ namespace GalleVan.Common.Domain.Acquisition.Batches
             var runBatch = new RunBatch
             {
                 Name = batchItem.Name,
-                BatchItem = batchItem as BatchItem ?? new BatchItem { Name = batchItem.Name, Guid = batchItem.Guid }
+                BatchItem = (BatchItem)batchItem
             };
             foreach (var sampleItem in sampleItems)
             {
                 var item = new QueueSampleItem();
-                item.WritableQueueSampleItem.SampleItem = sampleItem as SampleItem ?? new SampleItem
-                {
-                    Name = sampleItem.Name,
-                    Guid = sampleItem.Guid,
-                    DataFilePath = sampleItem.DataFilePath
-                };
+                item.WritableQueueSampleItem.SampleItem = (SampleItem)sampleItem;
                 runBatch.QueueSampleItems.Add(item);
             }
 

@@ -25,7 +25,7 @@ namespace GalleVan.Common.Domain.Acquisition.DeviceData
         IBatchItem ISampleDataHeaderContent.BatchItem
         {
             get => BatchItem;
-            set => BatchItem = value == null ? null : value as BatchItem ?? new BatchItem { Name = value.Name, Guid = value.Guid };
+            set => BatchItem = (BatchItem)value;
         }
 
         /// <summary>

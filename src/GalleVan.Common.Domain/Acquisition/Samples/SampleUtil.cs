@@ -33,7 +33,7 @@ namespace GalleVan.Common.Domain.Acquisition.Samples
                 sampleData.BatchName = batchName;
             }
 
-            foreach (var deviceSampleData in deviceSampleDatas ?? new List<Tuple<ISampleData, IDeviceDataInformation>>())
+            foreach (var deviceSampleData in deviceSampleDatas)
             {
                 deviceSampleData.Item1.BatchName = batchName;
             }
