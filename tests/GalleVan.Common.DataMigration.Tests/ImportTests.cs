@@ -90,6 +90,9 @@ namespace GalleVan.Common.DataMigration.Tests
                 Assert.True(RunBatchDao.Exist(db.Connection, project, batch));
                 AssertSampleRows(db.Connection, project, batch, sample, AcquisitionType.RunBatch);
             }
+            var destination = Destination(false, true);
+            Migrated(Export(project, destination, new MigrationInputItem(MigrationType.RunBatch, batch))[0]);
+            AssertSampleFiles(Output(destination, batch, "Acquired Data", batch, sample), sample);
         }
 
         [Fact]
@@ -139,7 +142,7 @@ namespace GalleVan.Common.DataMigration.Tests
                 Assert.True(RunBatchDao.Exist(db.Connection, project, batch));
                 AssertSampleRows(db.Connection, project, batch, sample, AcquisitionType.RunBatch);
             }
-            Assert.Empty(result.Errors);
+            Migrated(result);
         }
 
         [Fact]

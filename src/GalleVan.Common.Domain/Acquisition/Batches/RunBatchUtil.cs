@@ -25,7 +25,12 @@ namespace GalleVan.Common.Domain.Acquisition.Batches
             foreach (var sampleItem in sampleItems)
             {
                 var item = new QueueSampleItem();
-                item.WritableQueueSampleItem.SampleItem = (SampleItem)sampleItem;
+                item.WritableQueueSampleItem.SampleItem = new SampleItem
+                {
+                    Name = sampleItem.Name,
+                    Guid = sampleItem.Guid,
+                    DataFilePath = $"{batchItem.Name}/{sampleItem.Name}/{sampleItem.Name}.ird"
+                };
                 runBatch.QueueSampleItems.Add(item);
             }
 

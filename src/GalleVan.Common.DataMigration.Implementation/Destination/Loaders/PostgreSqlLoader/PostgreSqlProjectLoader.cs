@@ -545,6 +545,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.Postg
                     migrationResult.Errors.AddRange(result.Errors);
                 }
             }
+            migrationResult.IsMirgrated = !migrationResult.HasErrors;
         }
 
         private List<Tuple<IRunBatch, List<IMigrationData>>> CreateDummyRunBatches(List<IMigrationData> dependentSampleDataList)
