@@ -114,7 +114,7 @@ namespace GalleVan.Common.DataMigration.Tests
             }
             var destination = Destination(zip, encrypt);
 
-            Migrated(Export(project, destination, new MigrationInputItem(MigrationType.QuantitationResult, name))[0]);
+            var exported = Export(project, destination, new MigrationInputItem(MigrationType.QuantitationResult, name))[0];
 
             var folder = Output(destination, name, "Quantitation Results", name);
             Assert.Equal(name, ParamOf(new QuantitationResultSqliteDao().ReadFromFile(Path.Combine(folder, name + (encrypt ? ".rpf" : ".rpx")))));
@@ -122,27 +122,39 @@ namespace GalleVan.Common.DataMigration.Tests
             Assert.Equal(method, ParamOf(new QuantitationMethodSqliteDao().ReadFromFile(methodPath)));
             if (encrypt)
             {
+                Migrated(exported);
                 AssertSampleFiles(Path.Combine(folder, "Sample Data", sample), sample);
+            }
+            else
+            {
+                SampleNotSaved(exported);
             }
         }
 
         [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void Export_RunBatch_WithSamplesAndDeviceData(bool zip)
+        [InlineData(false, false)]
+        [InlineData(false, true)]
+        [InlineData(true, true)]
+        public void Export_RunBatch_WithSamplesAndDeviceData(bool zip, bool encrypt)
         {
-            var project = $"ExportRb{zip}-{_id}";
-            var (batch, first, second) = ("B" + _id, $"S1{zip}{_id}", $"S2{zip}{_id}");
+            var project = $"ExportRb{zip}{encrypt}-{_id}";
+            var (batch, first, second) = ("B" + _id, $"S1{zip}{encrypt}{_id}", $"S2{zip}{encrypt}{_id}");
             using (var db = new DbContext())
             {
                 AddRunBatch(db.Connection, project, batch, first, second);
             }
-            var destination = Destination(zip, true);
+            var destination = Destination(zip, encrypt);
 
-            Migrated(Export(project, destination, new MigrationInputItem(MigrationType.RunBatch, batch))[0]);
+            var exported = Export(project, destination, new MigrationInputItem(MigrationType.RunBatch, batch))[0];
 
             var folder = Output(destination, batch, "Acquired Data", batch);
             Assert.Equal(batch, new RunBatchXmlHelper().ReadFromFile(Path.Combine(folder, batch + ".xml")).Name);
+            if (!encrypt)
+            {
+                SampleNotSaved(exported);
+                return;
+            }
+            Migrated(exported);
             AssertSampleFiles(Path.Combine(folder, first), first);
             AssertSampleFiles(Path.Combine(folder, second), second);
         }

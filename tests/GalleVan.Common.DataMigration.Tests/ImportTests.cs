@@ -99,7 +99,7 @@ namespace GalleVan.Common.DataMigration.Tests
         public void Import_RunBatch_WithSamplesAndDeviceData()
         {
             var project = "ImportRb-" + _id;
-            var (batch, first, second) = ("B" + _id, "S1" + _id, "S2" + _id);
+            var (batch, first, second) = ("B." + _id, "S1" + _id, "S2" + _id);
 
             Migrated(Import(project, new MigrationInputItem(MigrationType.RunBatch, WriteRunBatch(_dir, batch, first, second)))[0]);
 

@@ -204,6 +204,12 @@ namespace GalleVan.Common.DataMigration.Tests
             Assert.True(result.IsMirgrated);
         }
 
+        public static void SampleNotSaved(IMigrationResult result)
+        {
+            Assert.False(result.IsMirgrated);
+            Assert.Contains(result.Errors, error => error.Item1 == "Sample" && error.Item2 == "LoadFailed");
+        }
+
         public static void AssertEncrypted(string path, bool encrypted, string plainText)
         {
             Assert.True(File.Exists(path), path);

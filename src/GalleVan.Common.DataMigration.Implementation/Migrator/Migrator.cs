@@ -32,9 +32,17 @@ namespace GalleVan.Common.DataMigration.Implementation.Migrator
         {
             CreateExtractor(sourceContext);
 
-            CreateTransformer(sourceContext, destinationContext);
+            try
+            {
+                CreateTransformer(sourceContext, destinationContext);
 
-            CreateLoader(destinationContext);
+                CreateLoader(destinationContext);
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
 
             destinationContext.MigrateQuantitationResultOnly = sourceContext.MigrateQuantitationResultOnly;
         }

@@ -107,7 +107,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Transformer
             var sampleHeaderContent = originMigrationData[ParameterNames.SampleHeaderContent] as ISampleDataHeader;
             var originSampleName = originMigrationData[ParameterNames.SampleName] as string;
 
-            var result = new MigrationDataDictionary(sampleHeaderContent.AcquisitionType ==
+            var result = new MigrationDataDictionary(sampleHeaderContent?.AcquisitionType ==
                                                             Domain.Contracts.Acquisition.Enums.AcquisitionType.Batch ?
                                                             MigrationType.Sample : MigrationType.SampleWithRunBatch)
             {

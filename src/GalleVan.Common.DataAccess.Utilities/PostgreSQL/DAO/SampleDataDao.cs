@@ -68,7 +68,7 @@ namespace GalleVan.Common.DataAccess.Utilities.PostgreSQL.DAO
 
         private static ISampleData Find(NpgsqlConnection connection, string project, string batchName, string name)
         {
-            using (var command = new NpgsqlCommand($"SELECT {Columns} FROM sample_data WHERE project = @project AND batch_name = @batch AND name = @name ORDER BY id DESC LIMIT 1", connection))
+            using (var command = new NpgsqlCommand($"SELECT {Columns} FROM sample_data WHERE project = @project AND COALESCE(batch_name, '') = @batch AND name = @name ORDER BY id DESC LIMIT 1", connection))
             {
                 command.Parameters.AddWithValue("project", project ?? string.Empty);
                 command.Parameters.AddWithValue("batch", batchName ?? string.Empty);

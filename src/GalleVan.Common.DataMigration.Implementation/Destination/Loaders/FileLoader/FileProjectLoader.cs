@@ -244,7 +244,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.FileL
             if (this.FileProjectContext.IsZipFile)
                 Directory.Delete(quantitationMethodsFolder, true);
 
-            migrationResult.IsMirgrated = true;
+            migrationResult.IsMirgrated = !result.HasErrors;
         }
 
         private IMigrationResult LoadQuantitationMethod(string quantitationMethodName, IQuantitationMethod quantitationMethod, string quantitationMethodFolder, bool encryptQuantitationMethod)
@@ -314,7 +314,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.FileL
                     var dependentQuantMethods = migrationData["DependentQuantitaionMethodsContent"] as List<IMigrationData>;
                     if (dependentQuantMethods != null && dependentQuantMethods.Any())
                     {
-                        this.LoadQuantitationMethodForQuantitationResult(quantitationResult, quantitationResultFolder, dependentQuantMethods);
+                        this.LoadQuantitationMethodForQuantitationResult(quantitationResult, quantitationResultFolder, dependentQuantMethods, migrationResult);
                     }
                 }
 
@@ -323,7 +323,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.FileL
                     var dependentSampleDataList = migrationData["DependentSampleDataContent"] as List<IMigrationData>;
                     if (dependentSampleDataList != null && dependentSampleDataList.Any())
                     {
-                        this.LoadSampleDataForQuantitationResult(quantitationResult, quantitationResultFolder, dependentSampleDataList);
+                        this.LoadSampleDataForQuantitationResult(quantitationResult, quantitationResultFolder, dependentSampleDataList, migrationResult);
                     }
                 }
 
@@ -333,7 +333,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.FileL
                     ZipFile.CreateFromDirectory(quantitationResultFolder, packageFile);
                 }
 
-                migrationResult.IsMirgrated = true;
+                migrationResult.IsMirgrated = !migrationResult.HasErrors;
             }
             catch (Exception ex)
             {
@@ -346,7 +346,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.FileL
                 Directory.Delete(quantitationResultsFolder, true);
         }
 
-        private void LoadQuantitationMethodForQuantitationResult(IQuantitationResult quantitationResult, string quantitationResultFolder, List<IMigrationData> dependentQuantMethods)
+        private void LoadQuantitationMethodForQuantitationResult(IQuantitationResult quantitationResult, string quantitationResultFolder, List<IMigrationData> dependentQuantMethods, IMigrationResult migrationResult)
         {
             var quantitationMethodFolder = Path.Combine(quantitationResultFolder, "Quantitation Methods");
             if (!Directory.Exists(quantitationMethodFolder))
@@ -363,12 +363,12 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.FileL
                     if (quantitationMethodName != quantificationMethodName) continue;
 
                     var quantificationMethod = dependentQuantMethod["QuantitationMethodContent"] as IQuantitationMethod;
-                    this.LoadQuantitationMethod(quantitationMethodName, quantificationMethod, quantitationMethodFolder, this.FileProjectContext.EncryptQuantitationResult);
+                    migrationResult.Errors.AddRange(this.LoadQuantitationMethod(quantitationMethodName, quantificationMethod, quantitationMethodFolder, this.FileProjectContext.EncryptQuantitationResult).Errors);
                 }
             }
         }
 
-        private void LoadSampleDataForQuantitationResult(IQuantitationResult quantitationResult, string quantitationResultFolder, List<IMigrationData> dependentSampleDataList)
+        private void LoadSampleDataForQuantitationResult(IQuantitationResult quantitationResult, string quantitationResultFolder, List<IMigrationData> dependentSampleDataList, IMigrationResult migrationResult)
         {
             if (quantitationResult?.DataFiles == null) return;
             var sampleDataFolder = Path.Combine(quantitationResultFolder, "Sample Data");
@@ -388,7 +388,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.FileL
                     if (sampleName != fileSampleName || runBatchName != fileRunBatchName)
                         continue;
 
-                    this.SaveSampleToFile(sampleDataFolder, dependentSampleData, this.FileProjectContext.EncryptQuantitationResult);
+                    migrationResult.Errors.AddRange(this.SaveSampleToFile(sampleDataFolder, dependentSampleData, this.FileProjectContext.EncryptQuantitationResult).Errors);
                 }
             }
         }
@@ -490,7 +490,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.FileL
                     var dependentSampleDataList = migrationData["DependentSampleDataContent"] as List<IMigrationData>;
                     if (dependentSampleDataList != null && dependentSampleDataList.Any())
                     {
-                        this.LoadSampleDataForRunBatch(runBatch, runBatchFolder, dependentSampleDataList);
+                        this.LoadSampleDataForRunBatch(runBatch, runBatchFolder, dependentSampleDataList, migrationResult);
                     }
                 }
 
@@ -503,7 +503,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.FileL
                     ZipFile.CreateFromDirectory(runBatchFolder, packageFile);
                 }
 
-                migrationResult.IsMirgrated = true;
+                migrationResult.IsMirgrated = !migrationResult.HasErrors;
             }
             catch (Exception ex)
             {
@@ -516,7 +516,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.FileL
                 Directory.Delete(runBatchesFolder, true);
         }
 
-        private void LoadSampleDataForRunBatch(IRunBatch runBatch, string runBatchFolder, List<IMigrationData> dependentSampleDataList)
+        private void LoadSampleDataForRunBatch(IRunBatch runBatch, string runBatchFolder, List<IMigrationData> dependentSampleDataList, IMigrationResult migrationResult)
         {
             if (runBatch?.QueueSampleItems == null) return;
             foreach (var queueSampleItem in runBatch.QueueSampleItems)
@@ -534,7 +534,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.FileL
                     if (sampleName != fileSampleName || runBatchName != fileRunBatchName)
                         continue;
 
-                    this.SaveSampleToFile(runBatchFolder, dependentSampleData, this.FileProjectContext.EncryptSampleData);
+                    migrationResult.Errors.AddRange(this.SaveSampleToFile(runBatchFolder, dependentSampleData, this.FileProjectContext.EncryptSampleData).Errors);
                 }
             }
         }

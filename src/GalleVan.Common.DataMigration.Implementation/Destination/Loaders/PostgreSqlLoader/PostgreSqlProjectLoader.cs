@@ -329,6 +329,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.Postg
             }
             catch (Exception ex)
             {
+                migrationResult.IsMirgrated = false;
                 migrationResult.Errors.Add(Tuple.Create("QuantitationResult", "LoadFailed",
                     string.Format(Resources.PostgresqlQuantitationResultLoadError, name, project)));
                 Log.Info("Load Failed : Quantitation Result Name " + name);

@@ -978,7 +978,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Source.Extractors.FileExt
             //The run batch file name may be different with runbatch name because of rename
             //To check whether same name run batch is handled, we need use the folder name as the run batch name
             var runBatchDir = Path.GetFullPath(Path.Combine(runBatchFilePath, ".."));
-            var runBatchName = Path.GetFileNameWithoutExtension(runBatchDir);
+            var runBatchName = Path.GetFileName(runBatchDir);
 
             if (base.MigrationSource.MigrationType == MigrationType.RunBatch
                 || base.MigrationSource.MigrationType == MigrationType.TuneBatch)
