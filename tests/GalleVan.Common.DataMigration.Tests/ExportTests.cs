@@ -173,7 +173,7 @@ namespace GalleVan.Common.DataMigration.Tests
             }
             var destination = Destination(zip, true);
 
-            Migrated(Export(project, destination, new MigrationInputItem(MigrationType.SampleData, sample))[0]);
+            Migrated(Export(project, destination, new MigrationInputItem(MigrationType.Sample, sample))[0]);
 
             AssertSampleFiles(Path.Combine(Output(destination, batch, "Acquired Data", batch), sample), sample);
         }

@@ -97,7 +97,7 @@ namespace GalleVan.Common.DataMigration.Tests
                 (MigrationType.QuantitationResult, Resources.PostgresqlQuantitationResultNotExist),
                 (MigrationType.BatchTemplate, Resources.PostgresqlBatchTemplateNotExist),
                 (MigrationType.RunBatch, Resources.PostgresqlRunBatchNotExist),
-                (MigrationType.SampleData, Resources.PostgresqlSampleDataHeaderNotExist)
+                (MigrationType.Sample, Resources.PostgresqlSampleDataHeaderNotExist)
             };
             var items = Array.ConvertAll(expected, e => new MigrationInputItem(e.Item1, name));
             var destination = Destination(false, true);
@@ -124,7 +124,7 @@ namespace GalleVan.Common.DataMigration.Tests
                 AddSample(db.Connection, project, batch, sample, AcquisitionType.Batch);
             }
 
-            var result = Export(project, Destination(false, false), new MigrationInputItem(MigrationType.SampleData, sample))[0];
+            var result = Export(project, Destination(false, false), new MigrationInputItem(MigrationType.Sample, sample))[0];
 
             Assert.False(result.IsMirgrated);
             Assert.Equal(Tuple.Create(MigrationResultCatalog.Sample, MigrationResultErrorType.LoadFailed,

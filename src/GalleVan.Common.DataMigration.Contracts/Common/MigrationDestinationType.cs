@@ -6,11 +6,6 @@ namespace GalleVan.Common.DataMigration.Contracts.Common
     public enum MigrationDestinationType
     {
         FileSystem,
-        PostgreSQL,
-
-        FileSink = FileSystem,
-        SampleBatch = FileSystem,
-        PostgreSql = PostgreSQL,
-        RunBatch = PostgreSQL
+        PostgreSQL
     }
 }

@@ -6,9 +6,6 @@ namespace GalleVan.Common.DataMigration.Contracts.Common
     public enum MigrationSourceType
     {
         FileSource,
-        PostgreSql,
-
-        SampleBatch = FileSource,
-        RunBatch = PostgreSql
+        PostgreSql
     }
 }

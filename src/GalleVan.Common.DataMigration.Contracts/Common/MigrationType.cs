@@ -10,23 +10,12 @@ namespace GalleVan.Common.DataMigration.Contracts.Common
         MsMethod,
         QuantitationMethod,
         QuantitationResult,
-        TemplateBatch,
+        BatchTemplate,
         RunBatch,
         TuneBatch,
         Sample,
         SampleWithRunBatch,
         TuneBatchSample,
-        SignalData,
-
-        BatchTemplate = TemplateBatch,
-        Batch = TemplateBatch,
-        TEMPLATE_BATCH = TemplateBatch,
-        SampleData = Sample,
-        LC_METHOD = LcMethod,
-        MS_METHOD = MsMethod,
-        QUANTITATION_METHOD = QuantitationMethod,
-        QUANTITATION_RESULT = QuantitationResult,
-        RUN_BATCH = RunBatch,
-        VALIDATION_RESULT = Sample
+        SignalData
     }
 }

@@ -8,10 +8,10 @@ namespace GalleVan.Common.DataMigration.Implementation.MigrationManager
     {
         private static Dictionary<SourceToDestinationMapping, bool> sourceToTargetMap = new System.Collections.Generic.Dictionary<SourceToDestinationMapping, bool>
         {
-            { new SourceToDestinationMapping(MigrationSourceType.SampleBatch, MigrationDestinationType.RunBatch), true },
-            { new SourceToDestinationMapping(MigrationSourceType.RunBatch, MigrationDestinationType.SampleBatch), true },
-            { new SourceToDestinationMapping(MigrationSourceType.RunBatch, MigrationDestinationType.RunBatch), false },
-            { new SourceToDestinationMapping(MigrationSourceType.SampleBatch, MigrationDestinationType.SampleBatch), false },
+            { new SourceToDestinationMapping(MigrationSourceType.FileSource, MigrationDestinationType.PostgreSQL), true },
+            { new SourceToDestinationMapping(MigrationSourceType.PostgreSql, MigrationDestinationType.FileSystem), true },
+            { new SourceToDestinationMapping(MigrationSourceType.PostgreSql, MigrationDestinationType.PostgreSQL), false },
+            { new SourceToDestinationMapping(MigrationSourceType.FileSource, MigrationDestinationType.FileSystem), false },
         };
 
         public static bool CanMigrate(MigrationSourceType source, MigrationDestinationType destination)

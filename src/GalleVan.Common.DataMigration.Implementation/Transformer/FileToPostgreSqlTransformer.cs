@@ -38,7 +38,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Transformer
                     return TransformMsMethod(migrationData, destinationProject);
                 case MigrationType.LcMethod:
                     return TransformLcMethod(migrationData, destinationProject);
-                case MigrationType.Batch:
+                case MigrationType.BatchTemplate:
                     return TransformBatchTemplate(migrationData, destinationProject);
                 case MigrationType.QuantitationMethod:
                     return TransformQuantitationMethod(migrationData, destinationProject);
@@ -144,7 +144,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Transformer
             if (!(originMigrationData[ParameterNames.TemplateBatchContent] is ITemplateBatch templateBatchContent))
                 return null;
             templateBatchContent.Name = name;
-            return new MigrationDataDictionary(MigrationType.Batch)
+            return new MigrationDataDictionary(MigrationType.BatchTemplate)
             {
                 [ParameterNames.Project] = destinationProject,
                 [ParameterNames.Name]    = name,

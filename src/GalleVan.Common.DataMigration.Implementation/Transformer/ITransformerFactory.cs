@@ -9,13 +9,13 @@ namespace GalleVan.Common.DataMigration.Implementation.Transformer
       public static TransformerBase Create(SourceContext sourceContext, DestinationContext destinationContext)
       {
          if (sourceContext.SourceType == Contracts.Common.MigrationSourceType.FileSource
-             && destinationContext.DestinationType == Contracts.Common.MigrationDestinationType.PostgreSql)
+             && destinationContext.DestinationType == Contracts.Common.MigrationDestinationType.PostgreSQL)
          {
             return new FileToPostgreSqlTransformer(sourceContext, destinationContext);
          }
 
          if (sourceContext.SourceType == Contracts.Common.MigrationSourceType.PostgreSql
-             && destinationContext.DestinationType == Contracts.Common.MigrationDestinationType.FileSink)
+             && destinationContext.DestinationType == Contracts.Common.MigrationDestinationType.FileSystem)
          {
             return new PostgreSqlToFileTransformer(sourceContext, destinationContext);
          }

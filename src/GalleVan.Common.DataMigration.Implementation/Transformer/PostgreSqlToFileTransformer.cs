@@ -28,7 +28,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Transformer
             {
                 case MigrationType.LcMethod:
                 case MigrationType.MsMethod:
-                case MigrationType.Batch:
+                case MigrationType.BatchTemplate:
                 case MigrationType.QuantitationMethod:
                     return migrationData;
                 case MigrationType.QuantitationResult:

@@ -64,26 +64,26 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.FileL
         {
             switch (destinationData.MigrationType)
             {
-                case MigrationType.MS_METHOD:
+                case MigrationType.MsMethod:
                     this.LoadMsMethod(destinationData, migrationResult);
                     return;
-                case MigrationType.LC_METHOD:
+                case MigrationType.LcMethod:
                     this.LoadLcMethod(destinationData, migrationResult);
                     return;
-                case MigrationType.TEMPLATE_BATCH:
+                case MigrationType.BatchTemplate:
                     this.LoadTemplateBatch(destinationData, migrationResult);
                     return;
-                case MigrationType.QUANTITATION_METHOD:
+                case MigrationType.QuantitationMethod:
                     this.LoadQuantitationMethod(destinationData, migrationResult);
                     return;
-                case MigrationType.QUANTITATION_RESULT:
+                case MigrationType.QuantitationResult:
                     this.LoadQuantitationResult(destinationData, migrationResult);
                     return;
-                case MigrationType.RUN_BATCH:
+                case MigrationType.RunBatch:
                     this.LoadRunBatch(destinationData, migrationResult);
                     return;
                 case MigrationType.SampleWithRunBatch:
-                case MigrationType.VALIDATION_RESULT:
+                case MigrationType.Sample:
                     this.LoadTuneBatch(destinationData, migrationResult);
                     return;
             }

@@ -69,7 +69,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.Postg
                 case MigrationType.LcMethod:
                     LoadLcMethod(destinationData, SharedDbContext, migrationResult);
                     break;
-                case MigrationType.TemplateBatch:
+                case MigrationType.BatchTemplate:
                     LoadBatchTemplate(destinationData, SharedDbContext, migrationResult);
                     break;
                 case MigrationType.QuantitationMethod:

@@ -57,7 +57,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Source.Extractors.Postgre
                     return ExtractMsMethod(itemLocator, migrationResult);
                 case MigrationType.LcMethod:
                     return ExtractLcMethod(itemLocator, migrationResult);
-                case MigrationType.TemplateBatch:
+                case MigrationType.BatchTemplate:
                     return ExtractTemplateBatch(itemLocator, migrationResult);
                 case MigrationType.QuantitationMethod:
                     return ExtractQuantitationMethod(itemLocator, migrationResult);
@@ -65,7 +65,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Source.Extractors.Postgre
                     return ExtractQuantitationResult(itemLocator, migrationResult);
                 case MigrationType.RunBatch:
                     return ExtractRunBatch(itemLocator, migrationResult);
-                case MigrationType.SampleData:
+                case MigrationType.Sample:
                 case MigrationType.SignalData:
                     return ExtractSampleData(itemLocator, migrationResult);
                 default:
@@ -461,7 +461,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Source.Extractors.Postgre
             {
                 var templateBatchContent = TemplateBatchDao.Get(DbContext.Connection, projectName, templateBatchName);
                 _migratedTemplateBatchItems.Add(templateBatchName);
-                return new MigrationDataDictionary(MigrationType.TemplateBatch)
+                return new MigrationDataDictionary(MigrationType.BatchTemplate)
                 {
                     ["Project"] = projectName,
                     ["Name"] = templateBatchName,
@@ -673,7 +673,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Source.Extractors.Postgre
             if (!forceExtract && _migratedSampleItems.Contains(migratedSampleUniqueName))
                 return null;
 
-            var migrationData = new MigrationDataDictionary(MigrationType.SampleData);
+            var migrationData = new MigrationDataDictionary(MigrationType.Sample);
             
             try
             {
@@ -746,7 +746,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Source.Extractors.Postgre
             if (_migratedSampleItems.Contains(uniqueSampleName))
                 return null;
 
-            var migrationData = new MigrationDataDictionary(MigrationType.SampleData);
+            var migrationData = new MigrationDataDictionary(MigrationType.Sample);
 
             var isDiagnosticsSample = false;
             try
