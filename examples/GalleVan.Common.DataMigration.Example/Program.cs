@@ -64,7 +64,7 @@ namespace GalleVan.Common.DataMigration.Example
 
             foreach (var result in manager.Migrate(source, destination))
             {
-                Console.WriteLine($"{result.ItemLocator}: migrated={result.IsMirgrated} name={result.ActualMigrationItemName}");
+                Console.WriteLine($"{result.ItemLocator}: migrated={result.IsMigrated} name={result.ActualMigrationItemName}");
                 foreach (var error in result.Errors)
                 {
                     Console.WriteLine($"  {error.Item1} {error.Item2}: {error.Item3}");

@@ -41,7 +41,7 @@ namespace GalleVan.Common.DataMigration.Tests
             var events = new List<string>();
             var manager = new MigrationManager();
             manager.Start += count => events.Add("Start " + count);
-            manager.InProgress += result => events.Add("InProgress " + result.IsMirgrated);
+            manager.InProgress += result => events.Add("InProgress " + result.IsMigrated);
             manager.Error += exception => events.Add("Error");
             manager.Complete += () => events.Add("Complete");
             var source = new FileProjectSourceContext { ProjectName = "Source" };
@@ -72,7 +72,7 @@ namespace GalleVan.Common.DataMigration.Tests
                 new MigrationInputItem(MigrationType.LcMethod, wrongExtension),
                 new MigrationInputItem(MigrationType.LcMethod, noRootFile));
 
-            Assert.All(results, result => Assert.False(result.IsMirgrated));
+            Assert.All(results, result => Assert.False(result.IsMigrated));
             Assert.Contains(string.Format(Resources.FileLcMethodNotExistError, missing), results[0].Errors[0].Item3);
             Assert.Contains(string.Format(Resources.FileLcMethodZipNotExistError, missingPackage), results[1].Errors[0].Item3);
             Assert.Equal(Tuple.Create(MigrationResultCatalog.LcMethod, MigrationResultErrorType.IllegalSource,
@@ -107,7 +107,7 @@ namespace GalleVan.Common.DataMigration.Tests
             Assert.Equal(expected.Length, results.Count);
             for (var i = 0; i < expected.Length; i++)
             {
-                Assert.False(results[i].IsMirgrated);
+                Assert.False(results[i].IsMigrated);
                 Assert.Contains(results[i].Errors, error => error.Item2 == MigrationResultErrorType.ExtractFailed
                     && error.Item3 == string.Format(expected[i].Item2, name, project));
             }
@@ -126,7 +126,7 @@ namespace GalleVan.Common.DataMigration.Tests
 
             var result = Export(project, Destination(false, false), new MigrationInputItem(MigrationType.Sample, sample))[0];
 
-            Assert.False(result.IsMirgrated);
+            Assert.False(result.IsMigrated);
             Assert.Equal(Tuple.Create(MigrationResultCatalog.Sample, MigrationResultErrorType.LoadFailed,
                 string.Format(Resources.FileSampleLoadError, sample)), Assert.Single(result.Errors));
         }

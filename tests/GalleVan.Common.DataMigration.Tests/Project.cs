@@ -201,12 +201,12 @@ namespace GalleVan.Common.DataMigration.Tests
         public static void Migrated(IMigrationResult result)
         {
             Assert.Empty(result.Errors);
-            Assert.True(result.IsMirgrated);
+            Assert.True(result.IsMigrated);
         }
 
         public static void SampleNotSaved(IMigrationResult result)
         {
-            Assert.False(result.IsMirgrated);
+            Assert.False(result.IsMigrated);
             Assert.Contains(result.Errors, error => error.Item1 == "Sample" && error.Item2 == "LoadFailed");
         }
 

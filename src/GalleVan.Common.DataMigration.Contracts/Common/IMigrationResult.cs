@@ -16,7 +16,7 @@ namespace GalleVan.Common.DataMigration.Contracts.Common
         /// <summary>
         /// Gets or sets whether the item was migrated.
         /// </summary>
-        bool IsMirgrated { get; set; }
+        bool IsMigrated { get; set; }
 
         /// <summary>
         /// Gets or sets the name the item got in the destination.

@@ -21,7 +21,7 @@ namespace GalleVan.Common.DataMigration.Contracts.Common
         public string ItemLocator { get; }
 
         /// <inheritdoc/>
-        public bool IsMirgrated { get; set; }
+        public bool IsMigrated { get; set; }
 
         /// <inheritdoc/>
         public string ActualMigrationItemName { get; set; }

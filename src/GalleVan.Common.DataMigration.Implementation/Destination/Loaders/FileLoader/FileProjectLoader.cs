@@ -106,7 +106,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.FileL
                     var packageFile = FilePathUtility.NextAvailableFilePath(this.FileProjectContext.DestinationFolder, lcMethodName, ".3qexport");
                     ZipFile.CreateFromDirectory(lcMethodFolder, packageFile);
                 }
-                migrationResult.IsMirgrated = true;
+                migrationResult.IsMigrated = true;
             }
             catch (Exception ex)
             {
@@ -177,7 +177,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.FileL
                     ZipFile.CreateFromDirectory(msMethodFolder, packageFile);
                 }
 
-                migrationResult.IsMirgrated = true;
+                migrationResult.IsMigrated = true;
             }
             catch (Exception ex)
             {
@@ -244,7 +244,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.FileL
             if (this.FileProjectContext.IsZipFile)
                 Directory.Delete(quantitationMethodsFolder, true);
 
-            migrationResult.IsMirgrated = !result.HasErrors;
+            migrationResult.IsMigrated = !result.HasErrors;
         }
 
         private IMigrationResult LoadQuantitationMethod(string quantitationMethodName, IQuantitationMethod quantitationMethod, string quantitationMethodFolder, bool encryptQuantitationMethod)
@@ -333,7 +333,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.FileL
                     ZipFile.CreateFromDirectory(quantitationResultFolder, packageFile);
                 }
 
-                migrationResult.IsMirgrated = !migrationResult.HasErrors;
+                migrationResult.IsMigrated = !migrationResult.HasErrors;
             }
             catch (Exception ex)
             {
@@ -437,7 +437,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.FileL
                     ZipFile.CreateFromDirectory(templateBatchFolder, packageFile);
                 }
 
-                migrationResult.IsMirgrated = true;
+                migrationResult.IsMigrated = true;
             }
             catch (Exception ex)
             {
@@ -503,7 +503,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.FileL
                     ZipFile.CreateFromDirectory(runBatchFolder, packageFile);
                 }
 
-                migrationResult.IsMirgrated = !migrationResult.HasErrors;
+                migrationResult.IsMigrated = !migrationResult.HasErrors;
             }
             catch (Exception ex)
             {
@@ -576,7 +576,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.FileL
 
             if (!this.FileProjectContext.IsZipFile)
             {
-                migrationResult.IsMirgrated = true;
+                migrationResult.IsMigrated = true;
                 return;
             }
 
@@ -586,7 +586,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.FileL
 
             ZipFile.CreateFromDirectory(tuneBatchFolder, packageFile);
             Directory.Delete(tuneBatchFolder, true);
-            migrationResult.IsMirgrated = true;
+            migrationResult.IsMigrated = true;
         }
 
         private string GetTuneBatchesFolder()

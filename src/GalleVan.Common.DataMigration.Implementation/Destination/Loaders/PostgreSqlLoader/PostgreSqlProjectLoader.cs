@@ -140,7 +140,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.Postg
             try
             {
                 MsMethodDao.Create(dbContext.Connection, project, content, EntityState.Added);
-                migrationResult.IsMirgrated = true;
+                migrationResult.IsMigrated = true;
             }
             catch (Exception ex)
             {
@@ -203,7 +203,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.Postg
             try
             {
                 LcMethodDao.Create(dbContext.Connection, project, content, EntityState.Added);
-                migrationResult.IsMirgrated = true;
+                migrationResult.IsMigrated = true;
             }
             catch (Exception ex)
             {
@@ -259,7 +259,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.Postg
             try
             {
                 QuantitationMethodDao.Create(dbContext.Connection, project, content, EntityState.Added);
-                migrationResult.IsMirgrated = true;
+                migrationResult.IsMigrated = true;
             }
             catch (Exception ex)
             {
@@ -325,11 +325,11 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.Postg
             try
             {
                 QuantitationResultDao.Create(dbContext.Connection, project, content, EntityState.Added);
-                migrationResult.IsMirgrated = true;
+                migrationResult.IsMigrated = true;
             }
             catch (Exception ex)
             {
-                migrationResult.IsMirgrated = false;
+                migrationResult.IsMigrated = false;
                 migrationResult.Errors.Add(Tuple.Create("QuantitationResult", "LoadFailed",
                     string.Format(Resources.PostgresqlQuantitationResultLoadError, name, project)));
                 Log.Info("Load Failed : Quantitation Result Name " + name);
@@ -468,7 +468,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.Postg
             }
             else
             {
-                migrationResult.IsMirgrated = true;
+                migrationResult.IsMigrated = true;
             }
 
         }
@@ -546,7 +546,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.Postg
                     migrationResult.Errors.AddRange(result.Errors);
                 }
             }
-            migrationResult.IsMirgrated = !migrationResult.HasErrors;
+            migrationResult.IsMigrated = !migrationResult.HasErrors;
         }
 
         private List<Tuple<IRunBatch, List<IMigrationData>>> CreateDummyRunBatches(List<IMigrationData> dependentSampleDataList)
@@ -658,7 +658,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.Postg
             try
             {
                 TemplateBatchDao.Create(dbContext.Connection, project, content, EntityState.Added);
-                migrationResult.IsMirgrated = true;
+                migrationResult.IsMigrated = true;
             }
             catch (Exception ex)
             {
@@ -766,7 +766,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.Postg
                 }
 
                 RunBatchDao.Create(dbContext.Connection, project, content, EntityState.Added);
-                migrationResult.IsMirgrated = true;
+                migrationResult.IsMigrated = true;
             }
             catch (Exception ex)
             {
