@@ -109,7 +109,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Transformer
             quantitationResultContent.UpdateProjectName(destinationProject);
 
             var dependentQuantitationMethods = new List<IMigrationData>();
-            if (originMigrationData["DependentQuantitaionMethodsContent"] is List<IMigrationData>
+            if (originMigrationData["DependentQuantitationMethodsContent"] is List<IMigrationData>
                 dependentQuantitationMethodList)
                 foreach (var dependentQuantitationMethod in dependentQuantitationMethodList)
                 {
@@ -132,7 +132,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Transformer
                 [ParameterNames.Project] = destinationProject,
                 [ParameterNames.Name]    = name,
                 [ParameterNames.QuantitationResultContent] = quantitationResultContent,
-                ["DependentQuantitaionMethodsContent"] = dependentQuantitationMethods,
+                ["DependentQuantitationMethodsContent"] = dependentQuantitationMethods,
                 [ParameterNames.DependentSampleDataContent] = dependentSampleData
             };
         }

@@ -66,8 +66,8 @@ namespace GalleVan.Common.DataMigration.Implementation.Transformer
                 [ParameterNames.Project] = originMigrationData[ParameterNames.Project],
                 [ParameterNames.Name]    = name,
                 [ParameterNames.QuantitationResultContent] = quantitationResultContent,
-                ["DependentQuantitaionMethodsContent"] =
-                    originMigrationData["DependentQuantitaionMethodsContent"],
+                ["DependentQuantitationMethodsContent"] =
+                    originMigrationData["DependentQuantitationMethodsContent"],
                 [ParameterNames.DependentSampleDataContent] = dependentSampleData
             };
         }

@@ -309,9 +309,9 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.FileL
             {
                 this.QuantitationResultSqliteDao.SaveToFile(quantitationResult, quantitationResultFilePath);
 
-                if (migrationData.ContainsField("DependentQuantitaionMethodsContent"))
+                if (migrationData.ContainsField("DependentQuantitationMethodsContent"))
                 {
-                    var dependentQuantMethods = migrationData["DependentQuantitaionMethodsContent"] as List<IMigrationData>;
+                    var dependentQuantMethods = migrationData["DependentQuantitationMethodsContent"] as List<IMigrationData>;
                     if (dependentQuantMethods != null && dependentQuantMethods.Any())
                     {
                         this.LoadQuantitationMethodForQuantitationResult(quantitationResult, quantitationResultFolder, dependentQuantMethods, migrationResult);

@@ -411,12 +411,12 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.Postg
         {
             var project = quantitationResult["Project"] as string;
             var srcQuantitationResult = quantitationResult["QuantitationResultContent"] as IQuantitationResult;
-            if (!quantitationResult.ContainsField("DependentQuantitaionMethodsContent"))
+            if (!quantitationResult.ContainsField("DependentQuantitationMethodsContent"))
             {
                 return;
             }
             var dependentQuantitationMethods =
-                quantitationResult["DependentQuantitaionMethodsContent"] as
+                quantitationResult["DependentQuantitationMethodsContent"] as
                     List<IMigrationData>;
             if (dependentQuantitationMethods == null || !dependentQuantitationMethods.Any())
             {

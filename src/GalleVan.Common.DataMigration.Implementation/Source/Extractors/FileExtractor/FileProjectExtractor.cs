@@ -575,7 +575,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Source.Extractors.FileExt
                     ["Project"] = ProjectMigrationSource.ProjectName,
                     ["Name"] = quantitationResultName,
                     ["QuantitationResultContent"] = quantitationResult,
-                    ["DependentQuantitaionMethodsContent"] = quantitationMethods,
+                    ["DependentQuantitationMethodsContent"] = quantitationMethods,
                     ["DependentSampleDataContent"] = sampleDatas,
                 };
             }

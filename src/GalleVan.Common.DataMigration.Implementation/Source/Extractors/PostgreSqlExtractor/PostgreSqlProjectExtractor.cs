@@ -331,7 +331,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Source.Extractors.Postgre
                     ["Project"] = projectName,
                     ["Name"] = quantitationResultName,
                     ["QuantitationResultContent"] = quantitationResultContent,
-                    ["DependentQuantitaionMethodsContent"] = quantitationMethodDependentMigrationData,
+                    ["DependentQuantitationMethodsContent"] = quantitationMethodDependentMigrationData,
                     ["DependentSampleDataContent"] = sampleDataDependentMigrationData
                 };
             }
