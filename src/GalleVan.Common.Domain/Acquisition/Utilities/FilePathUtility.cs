@@ -47,7 +47,7 @@ namespace GalleVan.Common.Domain.Acquisition.Utilities
         /// Gives the project folder of a result at &lt;project&gt;/Quantitation Results/&lt;name&gt;.rpf.
         /// </summary>
         /// <param name="resultPath">Path of the result file.</param>
-        public static string GetProjectDirFromLeagacyResultPath(string resultPath)
+        public static string GetProjectDirFromLegacyResultPath(string resultPath)
         {
             return GetAncestor(resultPath, 2);
         }

@@ -425,16 +425,16 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.Postg
             foreach (var quantitationMethod in dependentQuantitationMethods)
             {
                 var quantitationMethodName = quantitationMethod["Name"] as string;
-                var dependtQuantitationMethod = quantitationMethod["QuantitationMethodContent"] as IQuantitationMethod;
+                var dependentQuantitationMethod = quantitationMethod["QuantitationMethodContent"] as IQuantitationMethod;
                 //change the name if the conflict exist in the destination project
                 if (QuantitationMethodDao.Exist(dbContext.Connection, project, quantitationMethodName))
                 {
                     var newMethodName = QuantitationMethodDao.GenerateNewName(
                         dbContext.Connection, project, quantitationMethodName);
                     quantitationMethod["Name"] = newMethodName.Name;
-                    if (dependtQuantitationMethod != null)
+                    if (dependentQuantitationMethod != null)
                     {
-                        dependtQuantitationMethod.Name = newMethodName.Name;
+                        dependentQuantitationMethod.Name = newMethodName.Name;
                     }
 
                     //replace the RefQuantMethodName in SampleQuantitationResult in Quantitation Result

@@ -414,7 +414,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Source.Extractors.FileExt
 
             return null;
         }
-        private IMigrationData ExtractQuantitationMethodFromFile(string quantitationMethodFilePath, IMigrationResult migrationResult, string quantitationZipMethodFilePath)
+        private IMigrationData ExtractQuantitationMethodFromFile(string quantitationMethodFilePath, IMigrationResult migrationResult, string quantitationMethodZipFilePath)
         {
             var validationResult = ValidateFilePath(
                 quantitationMethodFilePath,
@@ -451,7 +451,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Source.Extractors.FileExt
                         MigrationResultCatalog.QuantitationMethod,
                         MigrationResultErrorType.ExtractFailed,
                         string.Format(Resources.ErrorImportWrongLocation, Resources.QuantitationMethod,
-                            quantitationZipMethodFilePath == quantitationMethodFilePath ? quantitationMethodFilePath : quantitationZipMethodFilePath)));
+                            quantitationMethodZipFilePath == quantitationMethodFilePath ? quantitationMethodFilePath : quantitationMethodZipFilePath)));
                 }
                 else
                 {
@@ -626,7 +626,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Source.Extractors.FileExt
                 string fileFullPath = GetQuantitationMethodFilePathFromProjectFolder(quantitationMethodName, quantitationResultFilePath);
                 if (!File.Exists(fileFullPath))
                 {
-                    fileFullPath = GetQuantitationMethodFilePathFromLeagacyProjectFolder(quantitationMethodName, quantitationResultFilePath);
+                    fileFullPath = GetQuantitationMethodFilePathFromLegacyProjectFolder(quantitationMethodName, quantitationResultFilePath);
                 }
 
                 //from quantitation result path
@@ -657,10 +657,10 @@ namespace GalleVan.Common.DataMigration.Implementation.Source.Extractors.FileExt
 
             return Path.Combine(dir, "Quantitation Methods", quantitationMethodName + ".qmf");
         }
-        private string GetQuantitationMethodFilePathFromLeagacyProjectFolder(string quantitationMethodName, string quantitationResultFilePath)
+        private string GetQuantitationMethodFilePathFromLegacyProjectFolder(string quantitationMethodName, string quantitationResultFilePath)
         {
             return Path.Combine(
-                FilePathUtility.GetProjectDirFromLeagacyResultPath(quantitationResultFilePath),
+                FilePathUtility.GetProjectDirFromLegacyResultPath(quantitationResultFilePath),
                 "Quantitation Methods",
                 quantitationMethodName + ".qmf");
         }

@@ -289,7 +289,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Source.Extractors.Postgre
                 return null;
             }
 
-            return ExtractQuanitationResultFromName(projectName, quantitationResultName, migrationResult);
+            return ExtractQuantitationResultFromName(projectName, quantitationResultName, migrationResult);
         }
 
         private IMigrationResult ValidateQuantitationResultExtractParameter(string projectName, string quantitationResultName)
@@ -312,7 +312,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Source.Extractors.Postgre
             return validateResult;
         }
 
-        private IMigrationData ExtractQuanitationResultFromName(string projectName, string quantitationResultName,
+        private IMigrationData ExtractQuantitationResultFromName(string projectName, string quantitationResultName,
             IMigrationResult migrationResult)
         {
             if (_migratedQuantitationResultItems.Contains(quantitationResultName))
