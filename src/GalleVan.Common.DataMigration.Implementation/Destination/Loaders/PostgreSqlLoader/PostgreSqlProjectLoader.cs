@@ -90,10 +90,10 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.Postg
             }
         }
 
-        #region MethodNameConfilicCheck
+        #region MsMethodNameConflictCheck
 
         /// <summary>
-        /// Methods the name confilic check.
+        /// Methods the name conflict check.
         /// </summary>
         /// <param name="msMethod">The ms method.</param>
         /// <param name="dbContext">The database context.</param>
@@ -156,7 +156,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.Postg
         #region LcMethodNameConflictCheck
 
         /// <summary>
-        /// Methods the name confilic check.
+        /// Methods the name conflict check.
         /// </summary>
         /// <param name="lcMethod">The lc method.</param>
         /// <param name="dbContext">The database context.</param>
@@ -219,7 +219,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.Postg
         #region QuantitationMethodNameConflictCheck
 
         /// <summary>
-        /// Methods the name confilic check.
+        /// Methods the name conflict check.
         /// </summary>
         /// <param name="quantitationMethod">The quantitation method.</param>
         /// <param name="dbContext">The database context.</param>
@@ -275,7 +275,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.Postg
         #region QuantitationResultNameConflictCheck
 
         /// <summary>
-        /// Methods the name confilic check.
+        /// Methods the name conflict check.
         /// </summary>
         /// <param name="quantitationResult">The quantitation result.</param>
         /// <param name="dbContext">The database context.</param>
@@ -553,7 +553,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.Postg
         {
             var result = new List<Tuple<IRunBatch, List<IMigrationData>>>();
 
-            var tmpValueList = new List<Tuple<IBatchItem, List<ISampleItem>, List<IMigrationData>>>();
+            var batchGroups = new List<Tuple<IBatchItem, List<ISampleItem>, List<IMigrationData>>>();
 
             foreach (var sampleData in dependentSampleDataList)
             {
@@ -567,19 +567,19 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.Postg
                     continue;
                 }
                 var runBatchItem = sampleHeader.Content.BatchItem;
-                var tmp = tmpValueList.FirstOrDefault(item => item.Item1.Guid == runBatchItem.Guid && item.Item1.Name == runBatchItem.Name);
-                if (tmp == null)
+                var batchGroup = batchGroups.FirstOrDefault(item => item.Item1.Guid == runBatchItem.Guid && item.Item1.Name == runBatchItem.Name);
+                if (batchGroup == null)
                 {
-                    tmp = new Tuple<IBatchItem, List<ISampleItem>, List<IMigrationData>>(runBatchItem,
+                    batchGroup = new Tuple<IBatchItem, List<ISampleItem>, List<IMigrationData>>(runBatchItem,
                         new List<ISampleItem>(), new List<IMigrationData>());
-                    tmpValueList.Add(tmp);
+                    batchGroups.Add(batchGroup);
                 }
-                tmp.Item2.Add(sampleHeader.Content.SampleItem);
-                tmp.Item3.Add(sampleData);
+                batchGroup.Item2.Add(sampleHeader.Content.SampleItem);
+                batchGroup.Item3.Add(sampleData);
             }
 
             //generate the dummy run batch for each sample
-            foreach (var item in tmpValueList)
+            foreach (var item in batchGroups)
             {
                 var dummyRunBatchItem = Tuple.Create(RunBatchUtil.GenerateRunBatch(item.Item1, item.Item2), item.Item3);
                 result.Add(dummyRunBatchItem);
@@ -611,7 +611,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.Postg
         #region BatchTemplate
 
         /// <summary>
-        /// Methods the name confilic check.
+        /// Methods the name conflict check.
         /// </summary>
         /// <param name="batchTemplate">The batch template.</param>
         /// <param name="dbContext">The database context.</param>
@@ -674,7 +674,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.Postg
         #region RunBatch
 
         /// <summary>
-        /// Methods the name confilic check.
+        /// Methods the name conflict check.
         /// </summary>
         /// <param name="runBatch">The run batch.</param>
         /// <param name="dbContext">The database context.</param>
