@@ -14,7 +14,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination
         }
 
         /// <inheritdoc/>
-        public MigrationDestinationType DestinationType => ((DestinationContext)ProjectDestinationContext).DestinationType;
+        public MigrationDestinationType DestinationType => ProjectDestinationContext.DestinationType;
 
         /// <inheritdoc/>
         public DestinationContext DestinationContext => ProjectDestinationContext;

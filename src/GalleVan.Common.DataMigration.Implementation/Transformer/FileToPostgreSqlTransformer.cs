@@ -245,7 +245,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Transformer
             ISampleDataHeaderContent sampleDataHeaderContent)
         {
             if (massSpecData == null || sampleDataHeaderContent == null) return null;
-            var sampleName = UniqueSampleNameUtil.GenerateUniqueName(sampleDataHeaderContent);
+            var uniqueName = UniqueSampleNameUtil.GenerateUniqueName(sampleDataHeaderContent);
             return new SampleData
             {
                 SampleGuid = sampleDataHeaderContent.SampleItem.Guid,
@@ -253,7 +253,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Transformer
                 BatchName  = originBatchName,
                 Name       = originSampleName,
                 ProjectName = destinationProjectName,
-                UniqueName = sampleName,
+                UniqueName = uniqueName,
                 DeviceName = SampleDataType.MassSpec.ToString(),
                 Content    = massSpecData
             };

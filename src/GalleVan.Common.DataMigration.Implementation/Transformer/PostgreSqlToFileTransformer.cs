@@ -104,10 +104,10 @@ namespace GalleVan.Common.DataMigration.Implementation.Transformer
                   && originMigrationData.ContainsField(ParameterNames.SampleHeaderContent)))
                 return null;
 
-            var sampleHeaderContent = originMigrationData[ParameterNames.SampleHeaderContent] as ISampleDataHeader;
+            var sampleHeader = originMigrationData[ParameterNames.SampleHeaderContent] as ISampleDataHeader;
             var originSampleName = originMigrationData[ParameterNames.SampleName] as string;
 
-            var result = new MigrationDataDictionary(sampleHeaderContent?.AcquisitionType ==
+            var result = new MigrationDataDictionary(sampleHeader?.AcquisitionType ==
                                                             Domain.Contracts.Acquisition.Enums.AcquisitionType.Batch ?
                                                             MigrationType.Sample : MigrationType.SampleWithRunBatch)
             {
@@ -116,10 +116,10 @@ namespace GalleVan.Common.DataMigration.Implementation.Transformer
                 [ParameterNames.SampleName]       = originSampleName,
                 [ParameterNames.SampleDataType]   = originMigrationData[ParameterNames.SampleDataType],
                 [ParameterNames.SampleDataContent] = originMigrationData[ParameterNames.SampleDataContent],
-                [ParameterNames.SampleHeaderContent] = ConvertSampleDataHeaderToSampleDataHeaderContent(sampleHeaderContent)
+                [ParameterNames.SampleHeaderContent] = ConvertSampleDataHeaderToSampleDataHeaderContent(sampleHeader)
             };
 
-            var deviceDataInformations = sampleHeaderContent?.Content?.DeviceDataInformations;
+            var deviceDataInformations = sampleHeader?.Content?.DeviceDataInformations;
             if (deviceDataInformations == null) return result;
             foreach (var deviceDataInformation in deviceDataInformations.DeviceDataInformation)
             {

@@ -716,23 +716,20 @@ namespace GalleVan.Common.DataMigration.Implementation.Destination.Loaders.FileL
 
         private string GetIrdDataFilePath(string sampleName, string destinationFolder, bool isEncrypted)
         {
-            string irdFileName = sampleName;
             string irdFileExtension = isEncrypted ? ".ird" : ".ird.csv";
-            return Path.Combine(destinationFolder, irdFileName + irdFileExtension);
+            return Path.Combine(destinationFolder, sampleName + irdFileExtension);
         }
 
         private string GetIdhDataFilePath(string sampleName, string destinationFolder, bool isEncrypted)
         {
-            var idhFileName = sampleName;
             var idhFileExtension = isEncrypted ? ".idh" : ".idh.txt";
-            return Path.Combine(destinationFolder, idhFileName + idhFileExtension);
+            return Path.Combine(destinationFolder, sampleName + idhFileExtension);
         }
 
         private string GetDeviceDataFilePath(IDeviceDataInformation deviceDataInfo, string sampleName, string destinationFolder, bool isEncrypted)
         {
-            string irdFileName = sampleName;
             string irdFileExtension = isEncrypted ? ".ird" : ".ird.csv";
-            return Path.Combine(destinationFolder, $"{irdFileName}_{deviceDataInfo.FileIndex}{irdFileExtension}");
+            return Path.Combine(destinationFolder, $"{sampleName}_{deviceDataInfo.FileIndex}{irdFileExtension}");
         }
 
         protected override void Dispose(bool disposing)

@@ -667,7 +667,6 @@ namespace GalleVan.Common.DataMigration.Implementation.Source.Extractors.Postgre
 
         private IMigrationData ExtractSampleDataFromName(string projectName, string batchName, string sampleName, IMigrationResult migrationResult, bool forceExtract = false)
         {
-            var sampleHeaderName = sampleName;
             var migratedSampleUniqueName = projectName + "&" + batchName + "&" + sampleName;
             
             if (!forceExtract && _migratedSampleItems.Contains(migratedSampleUniqueName))
@@ -678,15 +677,15 @@ namespace GalleVan.Common.DataMigration.Implementation.Source.Extractors.Postgre
             try
             {
                 var sampleDataContent = SampleDataDao.Get(DbContext.Connection, projectName, batchName, sampleName);
-                var sampleHeaderContent = SampleDataHeaderDao.Get(DbContext.Connection, projectName, batchName, sampleHeaderName);
+                var sampleHeader = SampleDataHeaderDao.Get(DbContext.Connection, projectName, batchName, sampleName);
 
                 migrationData["Project"] = ProjectMigrationSource.ProjectSourceContext.ProjectName;
-                migrationData["RunBatchName"] = sampleHeaderContent.BatchName;
+                migrationData["RunBatchName"] = sampleHeader.BatchName;
                 migrationData["SampleName"] = sampleName;
                 migrationData["SampleDataContent"] = sampleDataContent;
-                migrationData["SampleHeaderContent"] = sampleHeaderContent;
+                migrationData["SampleHeaderContent"] = sampleHeader;
                 
-                var isDiagnosticsSample = sampleHeaderContent.AcquisitionType == AcquisitionType.Diagnostics;
+                var isDiagnosticsSample = sampleHeader.AcquisitionType == AcquisitionType.Diagnostics;
                 migrationData["SampleDataType"] = isDiagnosticsSample ? "TuningRun" : "RunBatch";
             }
             catch (Exception exception)
@@ -710,7 +709,7 @@ namespace GalleVan.Common.DataMigration.Implementation.Source.Extractors.Postgre
 
             foreach (var deviceDataInformation in deviceDataInformations)
             {
-                var deviceDataName = GetDeviceDataName(deviceDataInformation, sampleHeaderName);
+                var deviceDataName = GetDeviceDataName(deviceDataInformation, sampleName);
                 try
                 {
                     if (SampleDataDao.Exist(DbContext.Connection, deviceDataName))
@@ -752,15 +751,15 @@ namespace GalleVan.Common.DataMigration.Implementation.Source.Extractors.Postgre
             try
             {
                 var sampleDataContent = SampleDataDao.Get(DbContext.Connection, uniqueSampleName);
-                var sampleHeaderContent = SampleDataHeaderDao.Get(DbContext.Connection, uniqueSampleName);
+                var sampleHeader = SampleDataHeaderDao.Get(DbContext.Connection, uniqueSampleName);
 
                 migrationData["Project"] = ProjectMigrationSource.ProjectSourceContext.ProjectName;
-                migrationData["RunBatchName"] = sampleHeaderContent.BatchName;
-                migrationData["SampleName"] = sampleHeaderContent.Name;
+                migrationData["RunBatchName"] = sampleHeader.BatchName;
+                migrationData["SampleName"] = sampleHeader.Name;
                 migrationData["SampleDataContent"] = sampleDataContent;
-                migrationData["SampleHeaderContent"] = sampleHeaderContent;
+                migrationData["SampleHeaderContent"] = sampleHeader;
 
-                isDiagnosticsSample = sampleHeaderContent.AcquisitionType == AcquisitionType.Diagnostics;
+                isDiagnosticsSample = sampleHeader.AcquisitionType == AcquisitionType.Diagnostics;
                 migrationData["SampleDataType"] = isDiagnosticsSample ? "TuningRun" : "RunBatch";
             }
             catch (Exception exception)
